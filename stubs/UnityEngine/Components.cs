@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public float distance;
-        public Vector3 point;
         public Transform transform => collider.transform;
     }
 
@@ -104,7 +103,7 @@ namespace UnityEngine
                 float distance = box.Raycast(origin, direction);
                 if (distance >= 0f && distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
                 {
-                    hitInfo = new RaycastHit { collider = box, distance = distance, point = origin + direction * distance };
+                    hitInfo = new RaycastHit { collider = box, distance = distance };
                 }
             }
             return hitInfo.collider != null;

@@ -181,7 +181,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time => (float)Engine.clock;
     }
 
     public enum KeyCode
