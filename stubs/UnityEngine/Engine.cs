@@ -77,14 +77,15 @@ namespace UnityEngine
             }
             foreach (Coroutine coroutine in coroutines.ToArray())
             {
-                if (clock + 1e-6 >= coroutine.resumeAt && coroutines.Contains(coroutine))
+                if (clock + 1e-6 >= coroutine.resumeAt)
                 {
                     Advance(coroutine);
                 }
             }
-            foreach (GameObject cameraObject in objects.FindAll(o => o.GetComponent<Camera>() != null))
+            foreach (GameObject cameraObject in objects.ToArray())
             {
                 Camera camera = cameraObject.GetComponent<Camera>();
+                if (camera == null) continue;
                 camera.activeTexture = new RenderTexture();
                 cameraObject.SendMessage("OnRenderImage", new object[] { new RenderTexture(), camera.activeTexture });
             }
