@@ -11,16 +11,16 @@ using UnityEngine;
 public class Host
 {
     private const float frameTime = 1f / 60f;
+    private static readonly KeyCode[] noKeys = new KeyCode[0];
 
     public Host(int qualityLevel, float aspect, string dataPath)
     {
         Application.dataPath = dataPath;
         QualitySettings.SetQualityLevel(qualityLevel);
-        Input.SetFrame(new KeyCode[0]);
         Engine.RegisterScene(0, () => Scene0.Build(aspect));
         Engine.LoadScene(0);
         // The first frame runs before the player can act, as in Unity.
-        Frame(new KeyCode[0]);
+        Frame(noKeys);
     }
 
     /// <summary>Runs commands until the input ends or the game quits.</summary>
@@ -51,7 +51,7 @@ public class Host
         switch (words[0])
         {
             case "wait":
-                Frames(Seconds(words[1]), new KeyCode[0]);
+                Frames(Seconds(words[1]), noKeys);
                 break;
             case "press":
                 Frame(Keys(words[1]));
@@ -62,11 +62,11 @@ public class Host
             case "type":
                 foreach (char typed in rest)
                 {
-                    Frame(new KeyCode[0], typed.ToString());
+                    Frame(noKeys, typed.ToString());
                 }
                 break;
             case "look":
-                Frame(new KeyCode[0], "", Number(words[1]), Number(words[2]));
+                Frame(noKeys, "", Number(words[1]), Number(words[2]));
                 break;
             case "click":
                 GameObject target = GameObject.Find(rest);
@@ -76,7 +76,7 @@ public class Host
                 }
                 target.SendMessage("OnMouseEnter");
                 target.SendMessage("OnMouseDown");
-                Frame(new KeyCode[0]);
+                Frame(noKeys);
                 break;
             case "focus":
                 Engine.SendMessageToAll("OnApplicationFocus", words[1] == "1");
