@@ -225,7 +225,7 @@ public class JobTests
     public void WrongPasswordShakesTheLogoPlaysTheWrongSoundClearsAndCloses()
     {
         Play play = new Play();
-        string output = play.Run(Play.NewGame + Play.OpenTutorialConsole + "type cypher\npress Return\nwait 1.35");
+        string output = play.Run(Play.NewGame + Play.OpenTutorialConsole + "type secret\npress Return\nwait 1.35");
         Assert.Contains("sound: Wrong Guess", output);
         Assert.NotEqual(0f, GameObject.Find("Tutorial Console Logo").transform.localPosition.x);
         output = play.Run("wait 1.5");
