@@ -234,7 +234,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string dataPath { get; set; } = Environment.CurrentDirectory + "/Game_Data";
+        /// <summary>Set by the host, which chooses where the data folder is.</summary>
+        public static string dataPath { get; set; }
 
         public static void Quit()
         {
