@@ -66,7 +66,7 @@ public class MenuButton : MonoBehaviour
         if (thisButtonType == ButtonType.Reset)
         {
             // With the file gone, the reloaded scene's SaveManager starts a new game.
-            GameObject.Find("Game Manager").GetComponent<SaveManager>().DeleteGame();
+            menus.GetComponent<SaveManager>().DeleteGame();
             menus.StartCoroutine(menus.ResetGame());
         }
     }
