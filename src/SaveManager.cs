@@ -365,8 +365,8 @@ public class SaveManager : MonoBehaviour
 	
 	public void SaveGame()
 	{
-		// FileMode.Create replaces the whole previous save.
-		FileStream stream = new FileStream(savesFolder + "/" + "main.save", FileMode.Create);
+		// The save is written beside the previous one and replaces it whole only once written.
+		using FileStream stream = new FileStream(savesFolder + "/" + "main.save.tmp", FileMode.Create);
 		BinaryFormatter format = new BinaryFormatter();
 		SaveVariables gameState = new SaveVariables();
 		
@@ -395,12 +395,13 @@ public class SaveManager : MonoBehaviour
 		
 		format.Serialize(stream, gameState);
 		stream.Close();
+		File.Move(savesFolder + "/" + "main.save.tmp", savesFolder + "/" + "main.save", true);
 	}
 	
 	public void LoadGame()
 	{
 		SaveVariables savedFile = new SaveVariables();
-		FileStream stream = new FileStream(savesFolder + "/" + "main.save", FileMode.Open);
+		using FileStream stream = new FileStream(savesFolder + "/" + "main.save", FileMode.Open);
 		BinaryFormatter format = new BinaryFormatter();
 		format.Binder = new SaveFileBinder();
 		

@@ -53,6 +53,7 @@ public class Screen : MonoBehaviour {
     bool textInputIsLocked;         // For preventing key input once password is submitted
     bool consoleIsLocked;           // For preventing console being opened repeatedly after puzzle completion
     bool deSelectIsLocked;          // For locking anything else from hapening e.g. during the it's reset coroutine after the player gets the answer wrong.
+    Coroutine deSelectCoroutine;    // The close animation, stopped if the console is opened again before it ends
 
     float iBeamFlashTimer;
     bool iBeamActive;               // Currently flashing on or off
@@ -143,7 +144,7 @@ public class Screen : MonoBehaviour {
     void DeSelect() {
         ResetPasswordToEmpty();
         displayText.text = string.Empty; // Bandage for initial console selection where different app is used to select. Hence the displayt text does not have time to clear properly
-        StartCoroutine(DeSelectAnimation());
+        deSelectCoroutine = StartCoroutine(DeSelectAnimation());
         screenHasFocus = false;
         player.UnlockFocusFromScreen();
     }
@@ -294,6 +295,7 @@ public class Screen : MonoBehaviour {
         mouseOverThisFrame = true;
         // Only opens when the console is unsolved and not already open.
         if (Input.GetMouseButtonDown(0) && !consoleIsLocked && !screenHasFocus) {
+            if (deSelectCoroutine != null) StopCoroutine(deSelectCoroutine);
             StartCoroutine(SelectAnimation());
             displayText.text = new string(currentPassword);
             textInputIsLocked = false;

@@ -91,9 +91,14 @@ namespace UnityEngine
 
         /// <summary>Runs the coroutine to its first yield now; the engine resumes it on later
         /// frames.</summary>
-        public void StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
-            Engine.StartCoroutine(routine);
+            return Engine.StartCoroutine(routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutine(routine);
         }
 
         public static void print(object message)

@@ -20,12 +20,6 @@ namespace UnityEngine
         internal static bool building;
         public static bool quit { get; internal set; }
 
-        private class Coroutine
-        {
-            public IEnumerator routine;
-            public double resumeAt;
-        }
-
         public static void RegisterScene(int index, Action build)
         {
             scenes[index] = build;
@@ -77,7 +71,7 @@ namespace UnityEngine
             }
             foreach (Coroutine coroutine in coroutines.ToArray())
             {
-                if (clock + 1e-6 >= coroutine.resumeAt)
+                if (coroutines.Contains(coroutine) && clock + 1e-6 >= coroutine.resumeAt)
                 {
                     Advance(coroutine);
                 }
@@ -144,11 +138,17 @@ namespace UnityEngine
             }
         }
 
-        internal static void StartCoroutine(IEnumerator routine)
+        internal static Coroutine StartCoroutine(IEnumerator routine)
         {
             Coroutine coroutine = new Coroutine { routine = routine };
             coroutines.Add(coroutine);
             Advance(coroutine);
+            return coroutine;
+        }
+
+        internal static void StopCoroutine(Coroutine coroutine)
+        {
+            coroutines.Remove(coroutine);
         }
 
         private static void Advance(Coroutine coroutine)
@@ -268,6 +268,13 @@ namespace UnityEngine
         {
             this.seconds = seconds;
         }
+    }
+
+    /// <summary>A running coroutine, as StartCoroutine hands it out to stop it by.</summary>
+    public class Coroutine
+    {
+        internal IEnumerator routine;
+        internal double resumeAt;
     }
 }
 
