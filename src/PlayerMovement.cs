@@ -15,8 +15,8 @@ public class PlayerMovement : MonoBehaviour {
     float cameraTweenLerpValue = 0f;
     float cameraTweenLerpTarget = 0f;
     Transform cameraPositionTarget = null;
-    Vector3 cameraDefualtPosition;
-    Quaternion cameraDefualtRotation;
+    Vector3 cameraDefaultPosition;
+    Quaternion cameraDefaultRotation;
     float currentFOV, targetFOV;
     AudioManager audioManager;
 
@@ -136,8 +136,8 @@ public class PlayerMovement : MonoBehaviour {
     void CameraPositionTweenUpdate() {
         // Frame-based: 0.05 per frame means 20 frames each way.
         cameraTweenLerpValue = Mathf.MoveTowards(cameraTweenLerpValue, cameraTweenLerpTarget, 0.05f);
-        playerCam.transform.position = Vector3.Lerp(cameraDefualtPosition, cameraPositionTarget.position, cameraTweenLerpValue);
-        playerCam.transform.rotation = Quaternion.Lerp(cameraDefualtRotation, cameraPositionTarget.rotation, cameraTweenLerpValue);
+        playerCam.transform.position = Vector3.Lerp(cameraDefaultPosition, cameraPositionTarget.position, cameraTweenLerpValue);
+        playerCam.transform.rotation = Quaternion.Lerp(cameraDefaultRotation, cameraPositionTarget.rotation, cameraTweenLerpValue);
         // MoveTowards lands exactly on 0, so this equality ends the glide back and releases
         // control.
         if (cameraTweenLerpValue == 0) {
@@ -149,8 +149,8 @@ public class PlayerMovement : MonoBehaviour {
     // Called by screens
     public void LockFocusToScreen(Transform focusPoint) {
         // The glide back returns to where the camera was at this call.
-        cameraDefualtPosition = playerCam.transform.position;
-        cameraDefualtRotation = playerCam.transform.rotation;
+        cameraDefaultPosition = playerCam.transform.position;
+        cameraDefaultRotation = playerCam.transform.rotation;
         cameraPositionTarget = focusPoint;
         cameraTweenLerpTarget = 1f;
         focusLocked = true;
