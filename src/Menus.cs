@@ -199,7 +199,7 @@ public class Menus : MonoBehaviour
         // Steps 0.05 per frame rather than per second, so a full fade takes 20 frames.
         menuTween = Mathf.MoveTowards(menuTween, menuTweenTarget, 0.05f);
         // Background alpha tops out at 0.55 when menuTween is 1.
-        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, ((float)55 / 100), menuTween));
+        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 0.55f, menuTween));
         cypherLogo.color = new Color(cypherLogo.color.r, cypherLogo.color.g, cypherLogo.color.b, menuTween);
         encipheredLogo.color = new Color(encipheredLogo.color.r, encipheredLogo.color.g, encipheredLogo.color.b, menuTween);
         resumeText.color = new Color(resumeText.color.r, resumeText.color.g, resumeText.color.b, menuTween);
@@ -295,7 +295,7 @@ public class Menus : MonoBehaviour
         playerMovement.gameIsPaused = false;
         Cursor.visible = false;
         Cursor.lockState = CursorLockMode.Locked;
-        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, ((float)55 / 100), menuTween));
+        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 0.55f, menuTween));
         cypherLogo.color = new Color(cypherLogo.color.r, cypherLogo.color.g, cypherLogo.color.b, menuTween);
         encipheredLogo.color = new Color(encipheredLogo.color.r, encipheredLogo.color.g, encipheredLogo.color.b, menuTween);
         resumeText.color = new Color(resumeText.color.r, resumeText.color.g, resumeText.color.b, menuTween);
@@ -312,7 +312,7 @@ public class Menus : MonoBehaviour
         playerMovement.gameIsPaused = true;
         Cursor.visible = true;
         Cursor.lockState = CursorLockMode.None;
-        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, ((float)55 / 100), menuTween));
+        whiteBackground.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 0.55f, menuTween));
         cypherLogo.color = new Color(cypherLogo.color.r, cypherLogo.color.g, cypherLogo.color.b, menuTween);
         encipheredLogo.color = new Color(encipheredLogo.color.r, encipheredLogo.color.g, encipheredLogo.color.b, menuTween);
         resumeText.color = new Color(resumeText.color.r, resumeText.color.g, resumeText.color.b, menuTween);
