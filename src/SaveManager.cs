@@ -1,5 +1,5 @@
 using UnityEngine;
-using SteamEngine = Steamworks;
+using Steamworks;
 using System;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -351,15 +351,15 @@ public class SaveManager : MonoBehaviour
 		if (SteamManager.Initialized)
 		{
 			// Each equality needs every puzzle in that room done.
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Steganography) == 8) {SteamEngine.SteamUserStats.SetAchievement("ACH_STEGANOGRAPHY_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Transposition) == 8) {SteamEngine.SteamUserStats.SetAchievement("ACH_TRANSPOSITION_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Monoalphabetic) == 4) {SteamEngine.SteamUserStats.SetAchievement("ACH_MONOALPHABETIC_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Polyalphabetic) == 3) {SteamEngine.SteamUserStats.SetAchievement("ACH_POLYALPHABETIC_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Mechanical) == 3) {SteamEngine.SteamUserStats.SetAchievement("ACH_MECHNISED_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Digital) == 5) {SteamEngine.SteamUserStats.SetAchievement("ACH_DIGITAL_COMPLETE");}
-			if (GetNumberOfPuzzlesCompleted(Screen.Room.Challenge) == 12) {SteamEngine.SteamUserStats.SetAchievement("ACH_CHALLENGE_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Steganography) == 8) {SteamUserStats.SetAchievement("ACH_STEGANOGRAPHY_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Transposition) == 8) {SteamUserStats.SetAchievement("ACH_TRANSPOSITION_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Monoalphabetic) == 4) {SteamUserStats.SetAchievement("ACH_MONOALPHABETIC_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Polyalphabetic) == 3) {SteamUserStats.SetAchievement("ACH_POLYALPHABETIC_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Mechanical) == 3) {SteamUserStats.SetAchievement("ACH_MECHNISED_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Digital) == 5) {SteamUserStats.SetAchievement("ACH_DIGITAL_COMPLETE");}
+			if (GetNumberOfPuzzlesCompleted(Screen.Room.Challenge) == 12) {SteamUserStats.SetAchievement("ACH_CHALLENGE_COMPLETE");}
 			
-			SteamEngine.SteamUserStats.StoreStats();
+			SteamUserStats.StoreStats();
 		}
 	}
 	
