@@ -400,7 +400,7 @@ public class SaveManager : MonoBehaviour
 	
 	public void LoadGame()
 	{
-		SaveVariables savedFile = new SaveVariables();
+		SaveVariables savedFile;
 		using FileStream stream = new FileStream(savesFolder + "/" + "main.save", FileMode.Open);
 		BinaryFormatter format = new BinaryFormatter();
 		format.Binder = new SaveFileBinder();
